@@ -1,5 +1,4 @@
-// Stand-in for the Welririx data layer: opens the "Billing" connection string of Web.config over
-// SQLite and makes the database from App_Data/Billing.sql when it is missing.
+// Stand-in for the Welririx data layer: opens the "Billing" connection string of Web.config over SQLite.
 using System;
 using System.Configuration;
 using System.Data;
@@ -45,14 +44,10 @@ namespace Welririx.Utility
         private static SqliteConnection Open()
         {
             // WELRIRIX_DATA points a test run at a database folder of its own.
-            string appData = Path.Combine(HttpRuntime.AppDomainAppPath, "App_Data");
             string connectionString = ConfigurationManager.ConnectionStrings["Billing"].ConnectionString
-                .Replace("|DataDirectory|", Environment.GetEnvironmentVariable("WELRIRIX_DATA") ?? appData);
-            bool isNew = !File.Exists(new SqliteConnectionStringBuilder(connectionString).DataSource);
+                .Replace("|DataDirectory|", Environment.GetEnvironmentVariable("WELRIRIX_DATA") ?? Path.Combine(HttpRuntime.AppDomainAppPath, "App_Data"));
             SqliteConnection connection = new SqliteConnection(connectionString);
             connection.Open();
-            if (isNew)
-                NewCommand(connection, File.ReadAllText(Path.Combine(appData, "Billing.sql")), new object[0]).ExecuteNonQuery();
             return connection;
         }
     }

@@ -32,13 +32,14 @@ namespace Welririx.Billing.Tests
             start.EnvironmentVariables["WELRIRIX_DATA"] = m_sData;
             start.EnvironmentVariables["SKIP_BUILD"] = "1";
             m_Server = Process.Start(start);
-            // The first page that loads an account makes the database from the schema.
-            for (int i = 0; i < 120 && !File.Exists(Path.Combine(m_sData, "Billing.db")); i++)
-            {
+            for (int i = 0; i < 120 && !IsUp(); i++)
                 Thread.Sleep(1000);
-                try { new Browser().Get("Open.axd?applet=Welririx.Billing.ApplyDepositsApplet&key=1"); }
-                catch (Exception) { }
-            }
+        }
+
+        private static bool IsUp()
+        {
+            try { return new Browser().Get("Task.axd") != null; }
+            catch (Exception) { return false; }
         }
 
         public void Execute(string p_sSql)
