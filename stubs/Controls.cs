@@ -268,10 +268,7 @@ namespace Welririx.UI.Web.Controls
 
         public Result AddData(DataTable p_Data)
         {
-            if (Data == null)
-                Data = p_Data.Copy();
-            else
-                Data.Merge(p_Data);
+            Data = p_Data;
             return Result.Success;
         }
 
