@@ -112,7 +112,7 @@ namespace Welririx.Billing
         {
             Result theResult = Result.Success;
             GridState applyDepositsGrid = GetControlValueContaining(m_APPLYDEPOSITSGrid) as GridState;
-            IList<int> billLineItemsToReversInec = new List<int>();
+            IList<string> billLineItemsToReversInec = new List<string>();
             if (applyDepositsGrid != null)
             {
                 int depositChargeOrAdjustmentKey;
@@ -121,11 +121,13 @@ namespace Welririx.Billing
                 {
                     foreach (GridState.GridRow row in applyDepositsGrid.SelectedRows)
                     {
-                        // A key selected twice is counted once, so the total is not doubled.
+                        // A row selected twice is counted once, so the total is not doubled. The adjustment
+                        // flag is part of the key, as a charge and an adjustment can have the same key.
                         depositChargeOrAdjustmentKey = Converter.ConvertToInt32(row.Cells["gcDepositChargeOrAdjustmentKey"].Value);
-                        if (!billLineItemsToReversInec.Contains(depositChargeOrAdjustmentKey))
+                        string selectedRowKey = Converter.CastToString(row.Cells["gcAdjustmentFlag"].Value) + depositChargeOrAdjustmentKey;
+                        if (!billLineItemsToReversInec.Contains(selectedRowKey))
                         {
-                            billLineItemsToReversInec.Add(depositChargeOrAdjustmentKey);
+                            billLineItemsToReversInec.Add(selectedRowKey);
                             // Substring(1) drops the leading "$" that GetUnappliedDepositsDetails
                             // writes with en-US currency formatting, e.g. "$125.50" becomes
                             // 125.50. The cell must keep that format or the parse breaks.

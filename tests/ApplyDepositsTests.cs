@@ -49,10 +49,10 @@ namespace Welririx.Billing.Tests
         [Fact]
         public void SelectingRowsTotalsThemAndClearingTheGridResetsTheTotal()
         {
-            AddDeposits(103, "(103, 1031, 0, 1, 'Electric Deposit', -40), (103, 1032, 0, 2, 'Water Deposit', -1000.25)");
+            AddDeposits(103, "(103, 1031, 0, 1, 'Electric Deposit', -40), (103, 1032, 0, 2, 'Water Deposit', -1000.25), (103, 0, 1031, 3, 'Deposit Adjustment', -5)");
 
-            Browser window = Open("103").Post("__EVENTTARGET", "gdDeposits", "__EVENTARGUMENT", "select", "gdDeposits$sel", "0", "gdDeposits$sel", "1");
-            Assert.Equal("1040.25", window.Value("ebDepositAmount"));
+            Browser window = Open("103").Post("__EVENTTARGET", "gdDeposits", "__EVENTARGUMENT", "select", "gdDeposits$sel", "0", "gdDeposits$sel", "1", "gdDeposits$sel", "2");
+            Assert.Equal("1045.25", window.Value("ebDepositAmount"));
 
             window.Post("__EVENTTARGET", "gdDeposits", "__EVENTARGUMENT", "clear", "gdDeposits$sel", "0");
             Assert.Equal("0", window.Value("ebDepositAmount"));
