@@ -15,9 +15,8 @@ namespace Welririx.Billing
 {
     public class ApplyDepositsRunTaskManagerApplet : ContainedVisualApplet, ICalendarBasedTaskApplet, ITaskApplet
     {
-		//6.11
 		private string m_APPLYDEPOSITSTASKCONDITIONAscx = "ApplyDepositsRunTaskManager.ascx";
-		private ApplyDepositsRunTaskCondition m_ApplyDepositsRunConfig = null; // SCR # 21831
+		private ApplyDepositsRunTaskCondition m_ApplyDepositsRunConfig = null;
 		public string m_INVALIDBillType = "INVALIDBillType";
 		public string m_INVALIDBILLINGCyle = "InvalidBillingCyle";
 		public string m_INVALIDBILLINGACCOUNTArea = "InvalidBillingAccountArea";
@@ -179,7 +178,7 @@ namespace Welririx.Billing
 
             // Controls are filled only once a condition has been set through TaskConfig; otherwise
             // the component keeps its defaults.
-            if (this.m_ApplyDepositsRunConfig != null)//53108
+            if (this.m_ApplyDepositsRunConfig != null)
             {
                 res += SetControlValues();
             }
@@ -411,7 +410,7 @@ namespace Welririx.Billing
             string sBillType = NullDefault.StringDefault;
             // Keys of 1 or less are not looked up and give an empty bill type. For example, the
             // reset key 1 shows an empty box.
-            if (p_iBillTypeKey > 1) //53108
+            if (p_iBillTypeKey > 1)
             {
                 IBillType objBillType = NewComponent(m_BILLTYPEMoniker, this.CurrentUser) as IBillType;
 
@@ -443,7 +442,7 @@ namespace Welririx.Billing
             return res;
         }
 
-        #region SCR # 21831
+        #region Task Condition
         public Result GetCondition(int scheduleKey, out object condition)
         {
             Result res = Result.Success;
@@ -500,7 +499,7 @@ namespace Welririx.Billing
 
              return res;
         }
-        #endregion SCR # 21831
+        #endregion Task Condition
 
         private Result ValidateBillType(string p_sBillType, ref int p_iBillTypeKey)
         {
@@ -578,7 +577,6 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            ///SCR#29557
                             res += ShowErrorMessage(iInvalidBillingCycle, "InvalidBillingCycle");
                         }
                     }
@@ -596,7 +594,6 @@ namespace Welririx.Billing
             return res;
         }
 
-        ///SCR#29557
         /// <summary>
         /// Shows ErrorMessage
         /// </summary>
@@ -724,7 +721,6 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            ///SCR#29557
                             res += ShowErrorMessage(iInvalidAccountArea, "InvalidAccountArea");
                         }
                     }
@@ -761,7 +757,6 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            ///SCR#29557
                             res += ShowErrorMessage(iInvalidAccountClass, "InvalidAccountClass");
                         }
                     }
@@ -801,7 +796,6 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        ///SCR#29557
                         res += ShowErrorMessage(iInvalidGroup, "InvalidGroup");
                     }
                 }
@@ -842,7 +836,6 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            ///SCR#29557
                             res += ShowErrorMessage(iInvalidSubgroup, "InvalidSubGroup");
                         }
                     }
