@@ -112,7 +112,7 @@ namespace Welririx.Billing
         {
             Result theResult = Result.Success;
             GridState applyDepositsGrid = GetControlValueContaining(m_APPLYDEPOSITSGrid) as GridState;
-            IList<string> billLineItemsToReversInec = new List<string>();
+            IList<string> countedRowKeys = new List<string>();
             if (applyDepositsGrid != null)
             {
                 int depositChargeOrAdjustmentKey;
@@ -125,9 +125,9 @@ namespace Welririx.Billing
                         // flag is part of the key, as a charge and an adjustment can have the same key.
                         depositChargeOrAdjustmentKey = Converter.ConvertToInt32(row.Cells["gcDepositChargeOrAdjustmentKey"].Value);
                         string selectedRowKey = Converter.CastToString(row.Cells["gcAdjustmentFlag"].Value) + depositChargeOrAdjustmentKey;
-                        if (!billLineItemsToReversInec.Contains(selectedRowKey))
+                        if (!countedRowKeys.Contains(selectedRowKey))
                         {
-                            billLineItemsToReversInec.Add(selectedRowKey);
+                            countedRowKeys.Add(selectedRowKey);
                             // Substring(1) drops the leading "$" that GetUnappliedDepositsDetails
                             // writes with en-US currency formatting, e.g. "$125.50" becomes
                             // 125.50. The cell must keep that format or the parse breaks.

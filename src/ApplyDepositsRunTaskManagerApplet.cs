@@ -774,20 +774,20 @@ namespace Welririx.Billing
             return res;
         }
 
-        private Result ValidateGroup(string p_sCycleGroupCode, out bool p_bIsValid)
+        private Result ValidateGroup(string p_sAccountGroupCode, out bool p_bIsValid)
         {
             Result res = Result.Success;
 
             p_bIsValid = NullDefault.BoolDefault;
 
-            if (p_sCycleGroupCode != NullDefault.StringDefault)
+            if (p_sAccountGroupCode != NullDefault.StringDefault)
             {
-                IAccountGroup objCycleGroup = NewComponent(m_ACCOUNTGROUPMoniker, CurrentUser) as IAccountGroup;
+                IAccountGroup objAccountGroup = NewComponent(m_ACCOUNTGROUPMoniker, CurrentUser) as IAccountGroup;
 
-                if (objCycleGroup != null)
+                if (objAccountGroup != null)
                 {
-                    objCycleGroup.Code = p_sCycleGroupCode;
-                    res += objCycleGroup.LoadByKey();
+                    objAccountGroup.Code = p_sAccountGroupCode;
+                    res += objAccountGroup.LoadByKey();
 
                     // The group is accepted whenever the load finds a row.
                     if (!res.IsNoDataFound)
