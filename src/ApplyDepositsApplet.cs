@@ -35,7 +35,7 @@ namespace Welririx.Billing
         private const int m_Width = 604;
         private const string m_SVAccountKey = "AccountKey";
 
-        protected override string PageUrl { get { return PagePath + "/ApplyDeposits.aspx"; } }
+        protected override string PageUrl { get { return PagePath + "/" + m_APPLYDEPOSITSPage; } }
 
         public struct ResultCodesApplet 
 	    {
@@ -84,7 +84,7 @@ namespace Welririx.Billing
                     theResult += OpenModalWindow(PageUrl, m_Width, m_Height, "Apply Deposit");
                 }
                 else
-                    theResult = new Result((long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Unable to get Account Key in InitView.");
+                    theResult = new Result(ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Unable to get Account Key in InitView.");
             }
 
             return theResult;
@@ -140,7 +140,7 @@ namespace Welririx.Billing
                 theResult += SetControlValueContaining(m_DEPOSITAMOUNTEditBox, totalDepositSelectedAmount);
             }
             else
-                theResult += new Result(this, 0, ResultSeverity.Error, "NULL component GridState in OnSelectGridRows().");
+                theResult += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "NULL component GridState in OnSelectGridRows().");
            return theResult;
         }
         public Result OnClickSave()
@@ -174,7 +174,7 @@ namespace Welririx.Billing
                 }
             }
             else
-                theResult += new Result(this, 0, ResultSeverity.Error, "NULL GridState component in OnClickSave().");
+                theResult += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "NULL GridState component in OnClickSave().");
             return theResult;
         }
 
@@ -225,10 +225,10 @@ namespace Welririx.Billing
                         theResult += PopulateDepositsGrid(accountObj);
                 }
                 else
-                    theResult += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, "Unable to load Account object in RenderApplyDepositsPage()");
+                    theResult += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, "Unable to load Account object in RenderApplyDepositsPage()");
             }
             else
-                theResult += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null object Account in Complist in RenderApplyDepositsPage()");
+                theResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null object Account in Complist in RenderApplyDepositsPage()");
                     
             return theResult;
         }
@@ -251,7 +251,7 @@ namespace Welririx.Billing
                     if (applyDeposits != null)
                         theResult += applyDeposits.AddData(dtDepositsDetails);
                     else
-                        theResult += new Result(this, 0, ResultSeverity.Error, "Grid control gdDepositsnot found in PopulateDepositsGrid().");
+                        theResult += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "Grid control gdDepositsnot found in PopulateDepositsGrid().");
                 }
             }
             return theResult;

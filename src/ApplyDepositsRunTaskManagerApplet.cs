@@ -98,10 +98,9 @@ namespace Welririx.Billing
 
                 res = GetApplyDepositsRunStateValue(m_SVAPPLYDEPOSITSRUNTASKCONDITION, out m_ApplyDepositsRunConfig);
 
-                object o = m_ApplyDepositsRunConfig;
-                if (res.IsSuccess && (o != null))
+                if (res.IsSuccess && (m_ApplyDepositsRunConfig != null))
                 {
-                    serializer.Serialize(writer, o);
+                    serializer.Serialize(writer, m_ApplyDepositsRunConfig);
                 }
                 return sb.ToString();
             }
